@@ -55,7 +55,7 @@ namespace ObteRix
                 throw new InvalidOperationException($"Stream_Open failed: error={error}");
         }
 
-        public StreamImporter(IntPtr pView,int importType)
+        public StreamImporter(IntPtr pView,int importType) : this(pView, (StreamImportType)importType)
         {
             this.pView = pView;
             this.importType = importType;
