@@ -360,13 +360,41 @@ double Length(const std::vector<Pt>& pts)
     return length;
 }
 
-double Area(const std::vector<Pt>& pts)
+double SignedArea(const std::vector<Pt>& pts)
 {
     double twice = 0;
     for (size_t i = 0, j = pts.size() - 1; i < pts.size(); j = i++) {
         twice += pts[j].x * pts[i].y - pts[i].x * pts[j].y;
     }
-    return std::fabs(twice) / 2;
+    return twice / 2;
+}
+
+double Area(const std::vector<Pt>& pts)
+{
+    return std::fabs(SignedArea(pts));
+}
+
+Element Frame(const std::string& layer, const std::string& name, double x0, double y0, double x1, double y1)
+{
+    Element e;
+    e.type = CURVE;
+    e.layer = layer;
+    e.name = name;
+    e.pts = {{x0, y0}, {x1, y0}, {x1, y1}, {x0, y1}, {x0, y0}};
+    return e;
+}
+
+bool MapBounds(Doc& d, double& minX, double& minY, double& maxX, double& maxY)
+{
+    double x0 = INFINITY, y0 = INFINITY, x1 = -INFINITY, y1 = -INFINITY;
+    for (const auto& e : d.elements) {
+        Bounds(e, x0, y0, x1, y1);
+    }
+    if (x0 > x1) {
+        return false;
+    }
+    minX = x0, minY = y0, maxX = x1, maxY = y1;
+    return true;
 }
 
 const Element* FirstCurve(const Content& c)

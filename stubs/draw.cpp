@@ -40,15 +40,7 @@ static const int PixelFormat32bppARGB = 0x26200A;
 
 EXPORT int GetMapSize(void* p, double* xMin, double* yMin, double* xMax, double* yMax)
 {
-    double x0 = INFINITY, y0 = INFINITY, x1 = -INFINITY, y1 = -INFINITY;
-    for (const auto& e : D(p).elements) {
-        Bounds(e, x0, y0, x1, y1);
-    }
-    if (x0 > x1) {
-        return 0;
-    }
-    *xMin = x0, *yMin = y0, *xMax = x1, *yMax = y1;
-    return 1;
+    return MapBounds(D(p), *xMin, *yMin, *xMax, *yMax);
 }
 
 EXPORT void XyEnableMeshPackage(void* p, int enable)

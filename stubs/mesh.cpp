@@ -288,12 +288,7 @@ EXPORT int XyCreateFavorableArea(void* source, void* target, const char* layer, 
     if (x0 > x1) {
         return 0;
     }
-    Element area;
-    area.type = CURVE;
-    area.layer = layer;
-    area.name = "Favorable";
-    area.pts = {{x0, y0}, {x1, y0}, {x1, y1}, {x0, y1}, {x0, y0}};
-    Append(D(target), {area}, D(target).elements.size());
+    Append(D(target), {Frame(layer, "Favorable", x0, y0, x1, y1)}, D(target).elements.size());
     return (int)D(target).elements.back().pos;
 }
 

@@ -96,7 +96,10 @@ void AddLayersOf(Doc& d, const Content& c);
 // geometry
 bool Inside(const std::vector<Pt>& polygon, double x, double y);
 double Length(const std::vector<Pt>& pts);
+double SignedArea(const std::vector<Pt>& pts);
 double Area(const std::vector<Pt>& pts);
+Element Frame(const std::string& layer, const std::string& name, double x0, double y0, double x1, double y1);
+bool MapBounds(Doc& d, double& minX, double& minY, double& maxX, double& maxY);
 const Element* FirstCurve(const Content& c);
 void Bounds(const Element& e, double& minX, double& minY, double& maxX, double& maxY);
 

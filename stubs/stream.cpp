@@ -81,11 +81,7 @@ static std::vector<Element> Import(int type, const std::vector<std::string>& lin
                 e.hasZ = e.hasZ || n.size() > 2;
             }
         }
-        double twice = 0;
-        for (size_t k = 0, j = e.pts.size() - 1; k < e.pts.size(); j = k++) {
-            twice += e.pts[j].x * e.pts[k].y - e.pts[k].x * e.pts[j].y;
-        }
-        if (head.size() == 2 && (head[1] == 1) != (twice < 0)) {
+        if (head.size() == 2 && (head[1] == 1) != (SignedArea(e.pts) < 0)) {
             std::reverse(e.pts.begin(), e.pts.end());
         }
         if (!e.pts.empty()) {

@@ -138,16 +138,6 @@ EXPORT char16_t* XyLegendMeasure(void*, double width, int rows, const char* laye
     return Bstr(Measure(width, rows, layerNames, legend) ? Num(width) + "," + Num(legend.height) : "");
 }
 
-static Element Frame(const char* layer, const char* name, double x0, double y0, double x1, double y1)
-{
-    Element e;
-    e.type = CURVE;
-    e.layer = layer;
-    e.name = name;
-    e.pts = {{x0, y0}, {x1, y0}, {x1, y1}, {x0, y1}, {x0, y0}};
-    return e;
-}
-
 EXPORT void XyLegendAdd(void* p, double x, double y, double width, int rows, const char* layerNames)
 {
     Legend legend;
@@ -170,11 +160,8 @@ EXPORT void XyLegendAdd(void* p, double x, double y, double width, int rows, con
 EXPORT void XyBorderAdd(void* p, const char* layer, double clip)
 {
     Doc& d = D(p);
-    double x0 = INFINITY, y0 = INFINITY, x1 = -INFINITY, y1 = -INFINITY;
-    for (const auto& e : d.elements) {
-        Bounds(e, x0, y0, x1, y1);
-    }
-    if (x0 <= x1) {
+    double x0, y0, x1, y1;
+    if (MapBounds(d, x0, y0, x1, y1)) {
         Append(d, {Frame(layer, "Border", x0 - clip, y0 - clip, x1 + clip, y1 + clip)}, d.elements.size());
     }
 }
