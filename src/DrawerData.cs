@@ -807,8 +807,12 @@ namespace ObteRix {
 			if (pXy == IntPtr.Zero) {
 				throw new ArgumentException("pXy 不能为 IntPtr.Zero");
 			}
-			// This takes a pointer created elsewhere and marks it as borrowed, so Dispose will
-			// never destroy it. Whoever created it must destroy it.
+			// A native object this instance created itself is destroyed first. The new pointer,
+			// created elsewhere, is marked as borrowed, so Dispose will never destroy it. Whoever
+			// created it must destroy it.
+			if (this.pXy != pXy) {
+				Dispose(true);
+			}
 			this.pXy = pXy;
 			OwnXy = false;
 		}
@@ -1014,6 +1018,11 @@ namespace ObteRix {
 				GetMapSize(pXy, ref xMin, ref yMin, ref xMax, ref yMax);
 				double mapWidth = xMax - xMin;
 				double mapHeight = yMax - yMin;
+				// An empty map, or a failed query, keeps the requested size.
+				if (mapWidth <= 0 || mapHeight <= 0) {
+					mapWidth = width;
+					mapHeight = height;
+				}
 
 				// The scale factor is map units per pixel on each axis. The larger factor is kept
 				// so the whole map fits the requested size. Example: map 2000 x 1000, request 800
@@ -1168,7 +1177,7 @@ namespace ObteRix {
 				// The file is written only when a path is given, using the system ANSI code page.
 				File.WriteAllText(resultFile, data, Encoding.Default);
 			}
-			Marshal.FreeBSTR(Marshal.StringToBSTR(data));
+			Marshal.FreeBSTR(pData);
 
 			return data;
 		}
@@ -1773,8 +1782,8 @@ namespace ObteRix {
 		}
 
 		private List<long> CsvPositionToList(string positions) {
-			// Every token must parse as a long.
-			var splitResult = positions.Split(',').Select(text => long.Parse(text))?.ToList();
+			// A null or empty result means no match. Every other token must parse as a long.
+			var splitResult = (positions ?? "").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(text => long.Parse(text))?.ToList();
 			return splitResult;
 		}
 
@@ -1933,10 +1942,10 @@ namespace ObteRix {
 		private IntPtr p_Facies;
 		private int downloadProgress = 0;
 		/// <summary>
-		/// This is static on purpose. It keeps the progress delegate reachable for as long as
-		/// native modelling may call it. Only the most recently registered callback is kept alive.
+		/// Each instance keeps its one progress delegate reachable for as long as native
+		/// modelling may call it.
 		/// </summary>
-		private static FaciesProgressCallback _faciesProgressCallback;
+		private FaciesProgressCallback _faciesProgressCallback;
 
 		public enum MeshOperatoionMode {
 			/// <summary>
@@ -2013,12 +2022,11 @@ namespace ObteRix {
 	   double faciesGridInterval, int faciesSubBlockCount, int faciesIDWNeighbors, int faciesIDWPower, bool isFaciesBorder) {
 			// 注册进度
 			downloadProgress = 0;
-			// The delegate goes into a static field so the garbage collector cannot reclaim it
-			// while native code still holds the callback pointer during modelling. A local or
-			// temporary delegate could be collected mid-run, and the next progress call would jump
-			// into freed memory. Because the field is static, starting modelling on any instance
-			// replaces the callback held for every instance.
-			_faciesProgressCallback = ProgressCallback;
+			// The delegate goes into a field of this instance so the garbage collector cannot
+			// reclaim it while native code still holds the callback pointer during modelling. A
+			// local or temporary delegate could be collected mid-run, and the next progress call
+			// would jump into freed memory.
+			_faciesProgressCallback ??= ProgressCallback;
 			// The returned handle is kept for StopGenerateFacies and GetFaciesMap. A new run
 			// overwrites the handle of the previous one.
 			p_Facies = KedCSVIDWGenerateFacies(
@@ -2039,7 +2047,7 @@ namespace ObteRix {
 			double faciesGridInterval, double NNSigma, int NNOpenIter, int NNCloseIter, bool isFaciesBorder) {
 			// 注册进度
 			downloadProgress = 0;
-			_faciesProgressCallback = ProgressCallback;
+			_faciesProgressCallback ??= ProgressCallback;
 			p_Facies = KedCSVNNGenerateFacies(
 				csvPath, kevPath, borderPath, faciesGridInterval, NNSigma,
 				NNOpenIter, NNCloseIter, isFaciesBorder, _faciesProgressCallback);
@@ -2059,7 +2067,7 @@ namespace ObteRix {
 		public void KedGrdGenerateFaciesLine(string grdPath, string kevPath) {
 			// 注册进度
 			downloadProgress = 0;
-			_faciesProgressCallback = ProgressCallback;
+			_faciesProgressCallback ??= ProgressCallback;
 			p_Facies = KedProcessExistingGrd(pXy, grdPath, kevPath, _faciesProgressCallback);
 		}
 

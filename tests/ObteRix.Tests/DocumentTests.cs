@@ -259,6 +259,7 @@ public class DocumentTests : IDisposable
 
         Assert.Equal(new List<long> { 2, 4 }, drawer.SearchElement("井a", true, false));
         Assert.Equal(new List<long> { 2 }, drawer.SearchElement("井A", false, true));
+        Assert.Empty(drawer.SearchElement("无", true, false));
         Assert.Equal(new long[] { 2, 3, 4 }, drawer.SearchElementByType((int)DrawElementType.ELEMENT_POINT));
         Assert.Null(drawer.SearchElementByType((int)DrawElementType.ELEMENT_MESH));
         Assert.Equal(new long[] { 1 }, drawer.SearchElementExcludingType(new[] { 1 }));

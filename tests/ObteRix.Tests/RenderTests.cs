@@ -42,6 +42,11 @@ public class RenderTests : IDisposable
             Assert.Equal(new Size(800, 600), bmp.Size);
             Assert.True(White(bmp, 400, 5));
         }
+        using (var empty = new DrawerData())
+        using (var bmp = empty.GetBitmap(80, 60))
+        {
+            Assert.Equal(new Size(80, 60), bmp.Size);
+        }
     }
 
     [Fact]
