@@ -6,17 +6,8 @@ using GeoSigma.SigmaDrawerUtil;
 using ObteRix;
 using Xunit;
 
-public class DocumentTests : IDisposable
+public class DocumentTests : DrawingTestBase
 {
-    private readonly string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "obterix-" + Guid.NewGuid())).FullName;
-    private readonly DrawerData drawer = new DrawerData();
-
-    public void Dispose()
-    {
-        drawer.Dispose();
-        Directory.Delete(dir, true);
-    }
-
     private string PathOf(string name) => Path.Combine(dir, name);
 
     private static CurveData Curve(string name, params double[] xy)

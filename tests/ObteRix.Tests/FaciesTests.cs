@@ -5,17 +5,8 @@ using System.IO;
 using ObteRix;
 using Xunit;
 
-public class FaciesTests : IDisposable
+public class FaciesTests : DrawingTestBase
 {
-    private readonly string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "obterix-" + Guid.NewGuid())).FullName;
-    private readonly DrawerData drawer = new DrawerData();
-
-    public void Dispose()
-    {
-        drawer.Dispose();
-        Directory.Delete(dir, true);
-    }
-
     private string Csv()
     {
         string csv = Path.Combine(dir, "井.csv");

@@ -5,10 +5,8 @@ using System.IO;
 using ObteRix;
 using Xunit;
 
-public class RenderTests : IDisposable
+public class RenderTests : DrawingTestBase
 {
-    private readonly string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "obterix-" + Guid.NewGuid())).FullName;
-    private readonly DrawerData drawer = new DrawerData();
     private readonly string file;
 
     // a 2000 x 1000 frame cut in half by a red line at y = 500
@@ -17,12 +15,6 @@ public class RenderTests : IDisposable
         drawer.AddBufferData("Layer M 图\nPline.框\n0,0\n2000,0\n2000,1000\n0,1000\n0,0\n\nPline.中线\nColor 255,0,0\n0,500\n2000,500\n\n");
         file = Path.Combine(dir, "图.xy");
         drawer.SaveAs(file);
-    }
-
-    public void Dispose()
-    {
-        drawer.Dispose();
-        Directory.Delete(dir, true);
     }
 
     private static bool White(Bitmap bmp, int x, int y) => bmp.GetPixel(x, y).ToArgb() == Color.White.ToArgb();
