@@ -912,16 +912,16 @@ namespace ObteRix {
 			}
 			bool res = false;
 
-			DrawerData dtwFile = new DrawerData();
+			DrawerData drawer = new DrawerData();
 			// It saves only when both opening and merging succeed. Otherwise false is returned and
 			// no file is written.
-			if (dtwFile.OpenFile(sourceFile)) {
-				if (dtwFile.MergeFile(mergeFile)) {
-					res = dtwFile.SaveAs(newDestFile, -1);
+			if (drawer.OpenFile(sourceFile)) {
+				if (drawer.MergeFile(mergeFile)) {
+					res = drawer.SaveAs(newDestFile, -1);
 				}
 			}
 
-			dtwFile.Dispose();
+			drawer.Dispose();
 
 			return res;
 		}
@@ -1189,13 +1189,13 @@ namespace ObteRix {
 			return StaticTradeArea(pXy, blockData);
 		}
 
-		public double StaticTradeAreaByContour(string blockData, string controuLayer, string faultLayer) {
+		public double StaticTradeAreaByContour(string blockData, string contourLayer, string faultLayer) {
 			if (blockData == null) {
 				// Null block data gives an area of 0 instead of throwing, unlike the other block
 				// statistics.
 				return 0;
 			}
-			return StaticTradeAreaByContour(pXy, blockData, controuLayer, faultLayer);
+			return StaticTradeAreaByContour(pXy, blockData, contourLayer, faultLayer);
 		}
 
 		public double CaculateVolume(string blockData) {
@@ -1225,8 +1225,8 @@ namespace ObteRix {
 			if (blockLines == null) {
 				throw new ArgumentNullException(nameof(blockLines));
 			}
-			IntPtr pWells = DrawerConnectPolygons(blockLines);
-			return MarshalHelper.GetString(pWells);
+			IntPtr pPolygons = DrawerConnectPolygons(blockLines);
+			return MarshalHelper.GetString(pPolygons);
 		}
 
 		public string CreateVoronoi(string borderLine, string points) {
@@ -1237,8 +1237,8 @@ namespace ObteRix {
 				throw new ArgumentNullException(nameof(points));
 			}
 
-			IntPtr pVorotr = CreateVoronoi(pXy, borderLine, points);
-			return MarshalHelper.GetString(pVorotr);
+			IntPtr pVoronoi = CreateVoronoi(pXy, borderLine, points);
+			return MarshalHelper.GetString(pVoronoi);
 		}
 
 		public static int CutOutFileByLine(string curveData, string sourceFile, string destFile, int type) {
@@ -1385,8 +1385,8 @@ namespace ObteRix {
 			}
 			// The native mode values are 1 for Invalidate and 2 for Flatten, not the enum's 0 and
 			// 1. Reordering the enum does not change what is sent.
-			int handle = mode == MeshOperatoionMode.Invalidate ? 1 : 2;
-			XyMapMeshValueRange(this.pXy, minValue, maxValue, handle);
+			int nativeMode = mode == MeshOperatoionMode.Invalidate ? 1 : 2;
+			XyMapMeshValueRange(this.pXy, minValue, maxValue, nativeMode);
 		}
 
 		public string FindPoint(string pointName, bool needZ = false) {
@@ -1499,9 +1499,9 @@ namespace ObteRix {
 			}
 			// Layer names are decoded as UTF-8, unlike most buffers here, which use
 			// Encoding.Default. The buffer is released as an array.
-			var this_action = MarshalHelper.GetUtf8String((IntPtr)buff, len);
+			var layers = MarshalHelper.GetUtf8String((IntPtr)buff, len);
 			GeoSigmaLib.PointerArrayDelete((IntPtr)buff);
-			return this_action;
+			return layers;
 		}
 
 		public void DeleteLayer(string[] layers, bool withSublayer = true) {
@@ -1940,7 +1940,7 @@ namespace ObteRix {
 
 		// Start of k3d
 		private IntPtr p_Facies;
-		private int downloadProgress = 0;
+		private int faciesProgress = 0;
 		/// <summary>
 		/// Each instance keeps its one progress delegate reachable for as long as native
 		/// modelling may call it.
@@ -1988,13 +1988,13 @@ namespace ObteRix {
 			// can see it as a status value. When total is zero or negative, the previous progress
 			// is left unchanged, which avoids dividing by zero.
 			if (done < 0) {
-				downloadProgress = done;
+				faciesProgress = done;
 			}
 			else if (total > 0) {
 				// This converts to a whole percentage with integer division, so it truncates. For
 				// example, done = 37 and total = 200 gives 3700 / 200 = 18. The product done * 100
 				// is computed in int, so done must stay below about 21,474,836 to avoid overflow.
-				downloadProgress = done * 100 / total;
+				faciesProgress = done * 100 / total;
 			}
 		}
 
@@ -2003,7 +2003,7 @@ namespace ObteRix {
 		/// </summary>
 		/// <returns>当前进度</returns>
 		public int GetFaciesProgress() {
-			return downloadProgress;
+			return faciesProgress;
 		}
 
 		/// <summary>
@@ -2021,7 +2021,7 @@ namespace ObteRix {
 		public void KedIDWGenerateFacies(string csvPath, string kevPath, string borderPath,
 	   double faciesGridInterval, int faciesSubBlockCount, int faciesIDWNeighbors, int faciesIDWPower, bool isFaciesBorder) {
 			// 注册进度
-			downloadProgress = 0;
+			faciesProgress = 0;
 			// The delegate goes into a field of this instance so the garbage collector cannot
 			// reclaim it while native code still holds the callback pointer during modelling. A
 			// local or temporary delegate could be collected mid-run, and the next progress call
@@ -2046,7 +2046,7 @@ namespace ObteRix {
 		public void KedNNGenerateFacies(string csvPath, string kevPath, string borderPath,
 			double faciesGridInterval, double NNSigma, int NNOpenIter, int NNCloseIter, bool isFaciesBorder) {
 			// 注册进度
-			downloadProgress = 0;
+			faciesProgress = 0;
 			_faciesProgressCallback ??= ProgressCallback;
 			p_Facies = KedCSVNNGenerateFacies(
 				csvPath, kevPath, borderPath, faciesGridInterval, NNSigma,
@@ -2066,7 +2066,7 @@ namespace ObteRix {
 		/// <param name="kevPath"></param>
 		public void KedGrdGenerateFaciesLine(string grdPath, string kevPath) {
 			// 注册进度
-			downloadProgress = 0;
+			faciesProgress = 0;
 			_faciesProgressCallback ??= ProgressCallback;
 			p_Facies = KedProcessExistingGrd(pXy, grdPath, kevPath, _faciesProgressCallback);
 		}
