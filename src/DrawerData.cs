@@ -1,6 +1,5 @@
 using GeoSigma;
 using GeoSigma.SigmaDrawerUtil;
-using Microsoft.Win32;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -9,7 +8,6 @@ using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
 using System.Text;
-using System.Xml.Linq;
 
 namespace ObteRix {
 	/// <summary>
@@ -949,9 +947,7 @@ namespace ObteRix {
 			if (!OpenFile(filePath)) {
 				return IntPtr.Zero;
 			}
-			var pBmp = GetBitmap(pXy, width, height, inflate);
-
-			return pBmp;
+			return GetBitmap(pXy, width, height, inflate);
 		}
 
 		/// <summary>
@@ -1471,9 +1467,7 @@ namespace ObteRix {
 		}
 
 		public bool SetLayerHowtoViewPoint(string layerName, string styleData, bool replace) {
-			return MarshalHelper.Call(styleData, delegate (IntPtr pBuff, int nLen) {
-				return XySetLayerHowtoViewPoint(pXy, layerName, pBuff, nLen, replace);
-			});
+			return MarshalHelper.Call(styleData, (pBuff, nLen) => XySetLayerHowtoViewPoint(pXy, layerName, pBuff, nLen, replace));
 		}
 
 		/// <summary>
@@ -1769,8 +1763,7 @@ namespace ObteRix {
 		}
 
 		public long CreateMesh(string layerName, IntPtr values, double xMin, double yMin, int xCount, int yCount, double stepX, double stepY, double zMin, double zMax) {
-			long posMesh = XyCreateMesh(this.pXy, layerName, values, xMin, yMin, xCount, yCount, stepX, stepY, zMin, zMax);
-			return posMesh;
+			return XyCreateMesh(this.pXy, layerName, values, xMin, yMin, xCount, yCount, stepX, stepY, zMin, zMax);
 		}
 
 		public void MeshSmooth(long posMesh, double smoothFactor, int smoothTimes = 2) {
@@ -1783,8 +1776,7 @@ namespace ObteRix {
 
 		private List<long> CsvPositionToList(string positions) {
 			// A null or empty result means no match. Every other token must parse as a long.
-			var splitResult = (positions ?? "").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(text => long.Parse(text))?.ToList();
-			return splitResult;
+			return (positions ?? "").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(long.Parse).ToList();
 		}
 
 		public void LayerElementOrderTop(string layer, bool withSubLayer = true) {
@@ -1887,9 +1879,7 @@ namespace ObteRix {
 			if (pXy == IntPtr.Zero) {
 				throw new Exception("pXy 不能为 null");
 			}
-			var ptrXyData = XyToDfdString(pXy);
-			string xyData = MarshalHelper.GetString(ptrXyData);
-			return xyData;
+			return MarshalHelper.GetString(XyToDfdString(pXy));
 		}
 
 		public bool SavePDFFile(string sourceFile, int paperType, int cType, int dType, double left, double right, double top, double bottom, int num) {
@@ -1932,10 +1922,7 @@ namespace ObteRix {
 			// Empty tokens, surrounding spaces and non-numeric tokens are dropped. For example,
 			// "12, 7,,x" gives [12, 7].
 			string[] str = posIds.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
-			return str.Select((string s) => s.Trim()).Where(delegate (string s) {
-				long result3;
-				return long.TryParse(s, out result3);
-			}).Select(long.Parse).ToArray();
+			return str.Select(s => s.Trim()).Where(s => long.TryParse(s, out _)).Select(long.Parse).ToArray();
 		}
 
 		// Start of k3d

@@ -12,7 +12,6 @@ namespace ObteRix
         private IntPtr pView = IntPtr.Zero;
         private int importType = 0;
 
-        #region
         #region 与C++ 交互动态库
         private const string DllName = "EltaVikDraw.dll";
 
@@ -29,7 +28,6 @@ namespace ObteRix
 
         [DllImport(DllName, CallingConvention = CallingConvention.Cdecl, EntryPoint = "Stream_Close")]
         private static extern int Stream_Close(long handle);
-        #endregion
         #endregion
 
         private long _handle = 0;
