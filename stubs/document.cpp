@@ -4,6 +4,7 @@
 
 #include <algorithm>
 #include <charconv>
+#include <functional>
 #include <cmath>
 #include <cstring>
 #include <fstream>
@@ -55,7 +56,7 @@ std::string Num(double v)
     return std::string(buf, r.ptr);
 }
 
-static std::string Join(const std::vector<std::string>& lines, size_t from)
+std::string Join(const std::vector<std::string>& lines, size_t from)
 {
     std::string s;
     for (size_t i = from; i < lines.size(); i++) {
@@ -70,10 +71,8 @@ Layer& EnsureLayer(Content& c, const std::string& name)
     if (name.empty()) {
         return none = Layer();
     }
-    for (auto& l : c.layers) {
-        if (l.name == name) {
-            return l;
-        }
+    if (Layer* l = FindLayer(c, name)) {
+        return *l;
     }
     c.layers.push_back(Layer{name});
     return c.layers.back();
@@ -278,9 +277,9 @@ Doc& D(void* p)
     return *static_cast<Doc*>(p);
 }
 
-Layer* FindLayer(Doc& d, const std::string& name)
+Layer* FindLayer(Content& c, const std::string& name)
 {
-    for (auto& l : d.layers) {
+    for (auto& l : c.layers) {
         if (l.name == name) {
             return &l;
         }
@@ -351,6 +350,15 @@ bool Inside(const std::vector<Pt>& polygon, double x, double y)
     return in;
 }
 
+bool AllInside(const std::vector<Pt>& block, const Element& e)
+{
+    bool in = block.size() > 2 && !e.pts.empty();
+    for (size_t i = 0; in && i < e.pts.size(); i++) {
+        in = Inside(block, e.pts[i].x, e.pts[i].y);
+    }
+    return in;
+}
+
 double Length(const std::vector<Pt>& pts)
 {
     double length = 0;
@@ -372,6 +380,17 @@ double SignedArea(const std::vector<Pt>& pts)
 double Area(const std::vector<Pt>& pts)
 {
     return std::fabs(SignedArea(pts));
+}
+
+Element Point(const std::string& layer, const std::string& name, double x, double y, double z)
+{
+    Element e;
+    e.type = POINT;
+    e.layer = layer;
+    e.name = name;
+    e.hasZ = true;
+    e.pts.push_back(Pt{x, y, z});
+    return e;
 }
 
 Element Frame(const std::string& layer, const std::string& name, double x0, double y0, double x1, double y1)
@@ -486,20 +505,25 @@ void Hand(const std::string& s, int64_t* buffer, int* len)
     }
 }
 
-static std::string PositionList(const Doc& d, bool (*keep)(const Element&, const void*), const void* arg)
+static std::string PositionList(const Doc& d, const std::function<bool(const Element&)>& keep)
 {
     std::string s;
     for (const auto& e : d.elements) {
-        if (keep(e, arg)) {
+        if (keep(e)) {
             s += (s.empty() ? "" : ",") + std::to_string(e.pos);
         }
     }
     return s;
 }
 
-static int Found(Doc& d, std::vector<int64_t> positions, int64_t** arr, int* size)
+static int Found(Doc& d, const std::function<bool(const Element&)>& keep, int64_t** arr, int* size)
 {
-    d.found = positions;
+    d.found.clear();
+    for (const auto& e : d.elements) {
+        if (keep(e)) {
+            d.found.push_back(e.pos);
+        }
+    }
     *arr = d.found.data();
     *size = (int)d.found.size();
     return !d.found.empty();
@@ -654,11 +678,9 @@ EXPORT void XyApplyStyleToFile(void* p, const char* target)
         return;
     }
     for (auto& l : D(p).layers) {
-        for (const auto& t : c.layers) {
-            if (t.name == l.name) {
-                l.curveStyles = t.curveStyles;
-                l.pointStyle = t.pointStyle;
-            }
+        if (const Layer* t = FindLayer(c, l.name)) {
+            l.curveStyles = t->curveStyles;
+            l.pointStyle = t->pointStyle;
         }
     }
 }
@@ -774,13 +796,7 @@ EXPORT int XyCurveAdd(void* p, const char* layer, const char* name, const double
 
 EXPORT int XyAddPoint(void* p, const char* layer, const char* name, double x, double y, double z)
 {
-    Element e;
-    e.type = POINT;
-    e.layer = layer;
-    e.name = name ? name : "";
-    e.hasZ = true;
-    e.pts.push_back(Pt{x, y, z});
-    return Append(D(p), {e}, D(p).elements.size());
+    return Append(D(p), {Point(layer, name ? name : "", x, y, z)}, D(p).elements.size());
 }
 
 EXPORT int XyAddBufferData(void* p, const char* data)
@@ -807,7 +823,7 @@ EXPORT int XyAddDataAsSymble(void* p, const char* data, const char* name, int ov
 
 EXPORT char16_t* XyListAllElements(void* p)
 {
-    return Bstr(PositionList(D(p), [](const Element&, const void*) { return true; }, nullptr));
+    return Bstr(PositionList(D(p), [](const Element&) { return true; }));
 }
 
 EXPORT int XyLayer_GetCurves(void* p, const char* layer, char** buffer, int* len, int withChild)
@@ -889,14 +905,12 @@ EXPORT int XySetElement(void* p, const char* data, int len, int64_t pos)
 EXPORT int XyGetElementsRange(void* p, const int64_t* positions, int count, double* minX, double* minY, double* maxX, double* maxY)
 {
     double x0 = INFINITY, y0 = INFINITY, x1 = -INFINITY, y1 = -INFINITY;
-    bool any = false;
     for (int i = 0; i < count; i++) {
         if (const Element* e = At(D(p), positions[i])) {
             Bounds(*e, x0, y0, x1, y1);
-            any = true;
         }
     }
-    if (!any || x0 > x1) {
+    if (x0 > x1) {
         return 0;
     }
     *minX = x0, *minY = y0, *maxX = x1, *maxY = y1;
@@ -911,7 +925,6 @@ EXPORT double XyGetCurveLength(void* p, int64_t pos)
 
 EXPORT char16_t* XySearchElement(void* p, const char* text, int ignoreCase, int wholeWord)
 {
-    std::string s;
     auto fold = [&](std::string v) {
         if (ignoreCase) {
             std::transform(v.begin(), v.end(), v.begin(), [](unsigned char c) { return (char)std::tolower(c); });
@@ -919,46 +932,26 @@ EXPORT char16_t* XySearchElement(void* p, const char* text, int ignoreCase, int 
         return v;
     };
     std::string wanted = fold(text);
-    for (const auto& e : D(p).elements) {
+    std::string s = PositionList(D(p), [&](const Element& e) {
         std::string name = fold(e.name);
-        if (wholeWord ? name == wanted : name.find(wanted) != std::string::npos) {
-            s += (s.empty() ? "" : ",") + std::to_string(e.pos);
-        }
-    }
+        return wholeWord ? name == wanted : name.find(wanted) != std::string::npos;
+    });
     return s.empty() ? nullptr : Bstr(s);
 }
 
 EXPORT int XySearchElementByType(void* p, int type, int64_t** arr, int* size)
 {
-    std::vector<int64_t> positions;
-    for (const auto& e : D(p).elements) {
-        if (e.type == type) {
-            positions.push_back(e.pos);
-        }
-    }
-    return Found(D(p), positions, arr, size);
+    return Found(D(p), [&](const Element& e) { return e.type == type; }, arr, size);
 }
 
 EXPORT int XySearchElementExcludingType(void* p, const int* types, int count, int64_t** arr, int* size)
 {
-    std::vector<int64_t> positions;
-    for (const auto& e : D(p).elements) {
-        if (std::find(types, types + count, e.type) == types + count) {
-            positions.push_back(e.pos);
-        }
-    }
-    return Found(D(p), positions, arr, size);
+    return Found(D(p), [&](const Element& e) { return std::find(types, types + count, e.type) == types + count; }, arr, size);
 }
 
 EXPORT int XySearchElementByLayer(void* p, const char* layer, int64_t** arr, int* size)
 {
-    std::vector<int64_t> positions;
-    for (const auto& e : D(p).elements) {
-        if (e.layer == layer) {
-            positions.push_back(e.pos);
-        }
-    }
-    return Found(D(p), positions, arr, size);
+    return Found(D(p), [&](const Element& e) { return e.layer == layer; }, arr, size);
 }
 
 EXPORT char16_t* XyGetElement(void* p, const char* filterXml)
@@ -969,10 +962,7 @@ EXPORT char16_t* XyGetElement(void* p, const char* filterXml)
     if (from != std::string::npos && to != std::string::npos && to > from) {
         layers = Split(filter.substr(from + 7, to - from - 7), ',');
     }
-    return Bstr(PositionList(D(p), [](const Element& e, const void* arg) {
-        auto& names = *static_cast<const std::vector<std::string>*>(arg);
-        return std::find(names.begin(), names.end(), e.layer) != names.end();
-    }, &layers));
+    return Bstr(PositionList(D(p), [&](const Element& e) { return std::find(layers.begin(), layers.end(), e.layer) != layers.end(); }));
 }
 
 EXPORT int XyGetElementsByRange(void* p, int64_t borderPos, const char* layer, int type, int64_t* buffer, int* len)
@@ -981,11 +971,7 @@ EXPORT int XyGetElementsByRange(void* p, int64_t borderPos, const char* layer, i
     const Element* border = At(d, borderPos);
     std::vector<const Element*> list;
     for (const auto& e : d.elements) {
-        bool in = border && border->type == CURVE && e.type == type && e.layer == layer && !e.pts.empty();
-        for (size_t i = 0; in && i < e.pts.size(); i++) {
-            in = Inside(border->pts, e.pts[i].x, e.pts[i].y);
-        }
-        if (in) {
+        if (border && border->type == CURVE && e.type == type && e.layer == layer && AllInside(border->pts, e)) {
             list.push_back(&e);
         }
     }

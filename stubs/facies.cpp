@@ -215,13 +215,7 @@ EXPORT void XyFaciesLegendAdd(void* p, double width, const FaciesItem* items, in
 {
     std::vector<Element> points;
     for (int k = 0; k < count; k++) {
-        Element e;
-        e.type = POINT;
-        e.layer = "FaciesLegend";
-        e.name = items[k].name;
-        e.hasZ = true;
-        e.pts.push_back(Pt{k * width / count, 0, (double)items[k].id});
-        points.push_back(e);
+        points.push_back(Point("FaciesLegend", items[k].name, k * width / count, 0, items[k].id));
     }
     Append(D(p), points, D(p).elements.size());
 }

@@ -342,15 +342,6 @@ static std::vector<Pt> BlockOf(const char* blockLine)
     return border ? border->pts : std::vector<Pt>();
 }
 
-static bool AllInside(const std::vector<Pt>& block, const Element& e)
-{
-    bool in = block.size() > 2 && !e.pts.empty();
-    for (size_t i = 0; in && i < e.pts.size(); i++) {
-        in = Inside(block, e.pts[i].x, e.pts[i].y);
-    }
-    return in;
-}
-
 EXPORT double StaticTradeArea(void*, const char* blockLine)
 {
     double area = 0;
@@ -548,14 +539,8 @@ EXPORT int XyCreateFaultStatistic(void* p, const char* statisticFile, const char
         for (size_t i = 1; markType == 1 && i < e.pts.size(); i++) {
             double piece = std::hypot(e.pts[i].x - e.pts[i - 1].x, e.pts[i].y - e.pts[i - 1].y);
             if (rest <= piece) {
-                Element mark;
-                mark.type = POINT;
-                mark.layer = faultLayer;
-                mark.name = e.name;
-                mark.hasZ = true;
                 double t = piece > 0 ? rest / piece : 0;
-                mark.pts = {Pt{e.pts[i - 1].x + t * (e.pts[i].x - e.pts[i - 1].x), e.pts[i - 1].y + t * (e.pts[i].y - e.pts[i - 1].y), 0}};
-                marks.push_back(mark);
+                marks.push_back(Point(faultLayer, e.name, e.pts[i - 1].x + t * (e.pts[i].x - e.pts[i - 1].x), e.pts[i - 1].y + t * (e.pts[i].y - e.pts[i - 1].y), 0));
                 break;
             }
             rest -= piece;

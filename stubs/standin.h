@@ -76,6 +76,7 @@ std::string WriteBlocks(const std::vector<const Element*>& elements);
 std::string Write(const Content& c);
 std::string Num(double v);
 std::vector<std::string> Split(const std::string& s, char sep);
+std::string Join(const std::vector<std::string>& lines, size_t from);
 std::vector<double> Numbers(const std::string& s, char sep = ',');
 
 // files
@@ -86,7 +87,7 @@ bool Load(const std::string& path, Content& c);
 
 // the document
 Doc& D(void* p);
-Layer* FindLayer(Doc& d, const std::string& name);
+Layer* FindLayer(Content& c, const std::string& name);
 Layer& EnsureLayer(Content& c, const std::string& name);
 bool InLayer(const std::string& layer, const std::string& parent, bool withChild);
 Element* At(Doc& d, int64_t pos);
@@ -95,9 +96,11 @@ void AddLayersOf(Doc& d, const Content& c);
 
 // geometry
 bool Inside(const std::vector<Pt>& polygon, double x, double y);
+bool AllInside(const std::vector<Pt>& block, const Element& e);
 double Length(const std::vector<Pt>& pts);
 double SignedArea(const std::vector<Pt>& pts);
 double Area(const std::vector<Pt>& pts);
+Element Point(const std::string& layer, const std::string& name, double x, double y, double z);
 Element Frame(const std::string& layer, const std::string& name, double x0, double y0, double x1, double y1);
 bool MapBounds(Doc& d, double& minX, double& minY, double& maxX, double& maxY);
 const Element* FirstCurve(const Content& c);

@@ -29,17 +29,6 @@ static std::string FromGb2312(const std::string& bytes)
     return out;
 }
 
-static Element ImportPoint(const std::string& name, double x, double y, double z)
-{
-    Element e;
-    e.type = POINT;
-    e.layer = "Import";
-    e.name = name;
-    e.hasZ = true;
-    e.pts.push_back(Pt{x, y, z});
-    return e;
-}
-
 static std::vector<Element> Import(int type, const std::vector<std::string>& lines)
 {
     std::vector<Element> added;
@@ -56,7 +45,7 @@ static std::vector<Element> Import(int type, const std::vector<std::string>& lin
             auto v = Split(lines[i], '\t');
             auto at = [&](int k) { auto n = Numbers(k >= 0 && k < (int)v.size() ? v[k] : ""); return n.empty() ? 0.0 : n[0]; };
             if ((int)v.size() > std::max(x, y)) {
-                added.push_back(ImportPoint(name >= 0 && name < (int)v.size() ? v[name] : "", at(x), at(y), at(z)));
+                added.push_back(Point("Import", name >= 0 && name < (int)v.size() ? v[name] : "", at(x), at(y), at(z)));
             }
         }
     }
@@ -64,7 +53,7 @@ static std::vector<Element> Import(int type, const std::vector<std::string>& lin
         auto v = Split(lines[i], '\t');
         auto n = Numbers(v.size() > 3 ? v[0] + "\t" + v[1] + "\t" + v[2] : lines[i], '\t');
         if (n.size() == 3) {
-            added.push_back(ImportPoint(v.size() > 3 ? v[3] : "", n[0], n[1], n[2]));
+            added.push_back(Point("Import", v.size() > 3 ? v[3] : "", n[0], n[1], n[2]));
         }
     }
     for (size_t i = 0; type == 3 && i + 1 < lines.size();) {

@@ -54,11 +54,7 @@ EXPORT int XyGetLayerStyleData(void* p, const char* layer, int64_t* curveBuffer,
     if (!l) {
         return 0;
     }
-    std::string curves;
-    for (const auto& s : l->curveStyles) {
-        curves += (curves.empty() ? "" : "\n") + s;
-    }
-    Hand(curves, curveBuffer, curveLen);
+    Hand(Join(l->curveStyles, 0), curveBuffer, curveLen);
     Hand(l->pointStyle, pointBuffer, pointLen);
     return 1;
 }
@@ -146,13 +142,7 @@ EXPORT void XyLegendAdd(void* p, double x, double y, double width, int rows, con
     }
     std::vector<Element> added = {Frame("Legend", "Legend", x, y, x + width, y - legend.height)};
     for (size_t i = 0; i < legend.names.size(); i++) {
-        Element e;
-        e.type = POINT;
-        e.layer = "Legend";
-        e.name = legend.names[i];
-        e.hasZ = true;
-        e.pts.push_back(Pt{x + (i / rows + 0.5) * legend.entryWidth, y - (i % rows + 0.5) * legend.entryHeight, 0});
-        added.push_back(e);
+        added.push_back(Point("Legend", legend.names[i], x + (i / rows + 0.5) * legend.entryWidth, y - (i % rows + 0.5) * legend.entryHeight, 0));
     }
     Append(D(p), added, D(p).elements.size());
 }
